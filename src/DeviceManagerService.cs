@@ -230,10 +230,11 @@ namespace ZalmeFen.ManagerService
 
             if (IsReopenFromFile == true)
             {
-                // Reloads the configuration list; Devices2BOpen still holds only the earlier
-                // failures, not the reloaded set.
+                // Reloads the configuration list.
                 ModelTypeNames.ReOpen();
             }
+            // Every configured device is reopened, from the reloaded list when asked.
+            Devices2BOpen = ModelTypeNames.PO2BOpen.Where(item => !String.IsNullOrEmpty(item.CategoryName)).ToList();
 
             return Open();
         }
@@ -415,8 +416,8 @@ namespace ZalmeFen.ManagerService
         }
         public bool IsExistDevice(Type type)
         {
-            // Matches devices whose type is a base of the given type, the reverse of GetDevices.
-            var res = _drivers.Values.FirstOrDefault(p => p.GetType().IsAssignableFrom(type));
+            // Matches devices of the given type or derived from it, as GetDevices does.
+            var res = _drivers.Values.FirstOrDefault(p => type.IsAssignableFrom(p.GetType()));
             return res != null;
         }
 

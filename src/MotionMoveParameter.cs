@@ -297,10 +297,9 @@ namespace ZalmeFen.ManagerService
             ret.MoveParameterList = new List<SegmentionMoveParameterItem>();
             foreach (var item in MoveParameterList)
             {
-                // The cast does not clone the item. The new list holds the same
-                // SegmentionMoveParameterItem objects, so editing a segment through the clone also
-                // changes it in the original.
-                ret.MoveParameterList.Add(item as SegmentionMoveParameterItem);
+                // Each segment is cloned, so editing a segment through the clone leaves the
+                // original as it is.
+                ret.MoveParameterList.Add(item.Clone() as SegmentionMoveParameterItem);
             }
             return ret;
         }

@@ -40,10 +40,6 @@ namespace ZalmeFen.ManagerService
             get { return _posIndex; }
             set { _posIndex = value; }
         }
-        /// <summary>
-        /// Name raises no PropertyChanged, so a renamed position does not refresh bindings until
-        /// they are rebuilt.
-        /// </summary>
         public String Name
         {
             get { return _name; }
@@ -51,6 +47,7 @@ namespace ZalmeFen.ManagerService
             {
                 _name = value;
 
+                RaisePropertyChanged("Name");
             }
         }
 

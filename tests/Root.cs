@@ -1,12 +1,15 @@
 using System;
+using System.ComponentModel.Composition.Hosting;
 using System.IO;
+using System.Linq;
+using ZallavoFramework.Core.Interfaces;
 using ZalmeFen.Device;
 
 namespace ZalmeFen.ManagerService.Tests
 {
     /// <summary>
     /// A fresh root folder, made the current directory and PathHelper.RootPath, with the
-    /// Configuration/Hardware.xml that a test writes.
+    /// Configuration/Hardware.xml that a test writes; and the services joined as the host joins them.
     /// </summary>
     static class Root
     {
@@ -19,10 +22,32 @@ namespace ZalmeFen.ManagerService.Tests
             Directory.CreateDirectory(Path.Combine(dir, "Configuration"));
             Directory.SetCurrentDirectory(dir);
             PathHelper.RootPath = dir;
-            File.WriteAllText(Path.Combine(dir, "Configuration", "Hardware.xml"),
+            Hardware(devices);
+            return dir;
+        }
+
+        public static void Hardware(params string[] devices)
+        {
+            File.WriteAllText(Path.Combine(PathHelper.RootPath, "Configuration", "Hardware.xml"),
                 "<ArrayOfPersistenceObject xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance'>" + string.Concat(devices) + "</ArrayOfPersistenceObject>");
             ModelTypeNames.ReOpen();
-            return dir;
+        }
+
+        /// <summary>
+        /// A device manager over the configured devices, reporting to context.
+        /// </summary>
+        public static DeviceManagerService Devices(InitTaskContext context = null)
+        {
+            return new DeviceManagerService { ProjectManager = new ProjectManager { CurrentInitTaskContext = context } };
+        }
+
+        /// <summary>
+        /// The IParameter sets exported by this component and by the tests, composed through MEF.
+        /// </summary>
+        public static IParameter[] Sets()
+        {
+            var catalog = new AggregateCatalog(new AssemblyCatalog(typeof(ParameterService).Assembly), new AssemblyCatalog(typeof(Root).Assembly));
+            return new CompositionContainer(catalog).GetExportedValues<IParameter>().ToArray();
         }
     }
 }
