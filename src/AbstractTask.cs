@@ -41,12 +41,12 @@ namespace ZalmeFen.ManagerService
 
         public virtual async Task Run()
         {
+            // A call while busy is ignored; the running job keeps its cancel source and completion.
+            if (!IsComplete) return;
             try
             {
                 // Fresh source per run; Cancel before Run has no effect on the next run.
                 token = new CancellationTokenSource();
-                // A call while busy still starts a task but skips ExecuteMethod; its finally then
-                // marks the running job complete early.
                 var flag = IsComplete;
                 IsComplete = false;
                 // ExecuteMethod must call CheckCancel; cancellation is cooperative and the token
@@ -69,7 +69,7 @@ namespace ZalmeFen.ManagerService
             }
             finally
             {
-                // Runs after success, cancel or error, and also after a skipped run.
+                // Runs after success, cancel or error, and also after a run that Check stops.
                 Finish();
                 IsComplete = true;
             }

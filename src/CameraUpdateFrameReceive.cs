@@ -72,11 +72,18 @@ namespace ZalmeFen.ManagerService
                     //更新UI;
                     workerDispatcher.Invoke((Action)delegate
                     {
-                        camera.GetColorData(data);
-                        WriteableBitmap b = camera.UpdateWritableBitmap(data.BufferData, (int)data.Width, (int)data.Height, data.Bit);
-                        // The frame buffer is released before the callback, so handlers must use
-                        // only the bitmap.
-                        data.Dispose();
+                        WriteableBitmap b;
+                        try
+                        {
+                            camera.GetColorData(data);
+                            b = camera.UpdateWritableBitmap(data.BufferData, (int)data.Width, (int)data.Height, data.Bit);
+                        }
+                        finally
+                        {
+                            // The frame buffer is released before the callback, also when the
+                            // conversion throws, so handlers must use only the bitmap.
+                            data.Dispose();
+                        }
                         camera.OnUpdateImage(b);
                     });
                 }

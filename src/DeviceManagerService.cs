@@ -137,9 +137,9 @@ namespace ZalmeFen.ManagerService
 
             if (context != null)
             {
-                // Success means every configured device is open, including any left from earlier
-                // calls.
-                if (_drivers.Count == ModelTypeNames.PO2BOpen.Count)
+                // Success means every configured device with a category name is open, including
+                // any left from earlier calls.
+                if (_drivers.Count == ModelTypeNames.PO2BOpen.Count(item => !String.IsNullOrEmpty(item.CategoryName)))
                 {
                     context.ProgressRate = 1;
                     context.Description = "硬件加载完成";
@@ -172,9 +172,13 @@ namespace ZalmeFen.ManagerService
             //监听并处理报警页面的promt操作
 
             if (AlarmManager != null)
+            {
+                // Removed first so a repeated Open keeps a single handler.
+                AlarmManager.AlarmPageCommand -= AlarmPageCommandTriggered;
                 AlarmManager.AlarmPageCommand += AlarmPageCommandTriggered;
+            }
 
-            return _drivers.Count == ModelTypeNames.PO2BOpen.Count;
+            return _drivers.Count == ModelTypeNames.PO2BOpen.Count(item => !String.IsNullOrEmpty(item.CategoryName));
         }
 
         /// <summary>
@@ -305,13 +309,10 @@ namespace ZalmeFen.ManagerService
         {
             //推送设备状态
 
-            if (DeviceState == null)
-                return;
-
             // A sender that is not an IMwDevice throws here.
             var devInstance = sender as IMwDevice;
             var statckArg = new DeviceStatusEventArgs(devInstance.DeviceName, e.DeviceState);
-            DeviceState(sender, statckArg);
+            DeviceState?.Invoke(sender, statckArg);
 
             var dev = devInstance.DeviceName;
             switch (e.DeviceState)

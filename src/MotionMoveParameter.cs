@@ -118,8 +118,11 @@ namespace ZalmeFen.ManagerService
 
         public IParameterItem Clone()
         {
-            // A shallow copy is enough here because every field is a double.
-            return this.MemberwiseClone() as IParameterItem;
+            // A shallow copy is enough here because every field is a double; the copy starts
+            // without this item's PropertyChanged handlers.
+            var ret = this.MemberwiseClone() as SegmentionMoveParameterItem;
+            ret.PropertyChanged = null;
+            return ret;
         }
     }
 
@@ -294,6 +297,7 @@ namespace ZalmeFen.ManagerService
             // MemberwiseClone shares the list reference, so a new list is assigned below to detach
             // the clone from this item's list.
             var ret = this.MemberwiseClone() as MotionMoveParameterItem;
+            ret.PropertyChanged = null;
             ret.MoveParameterList = new List<SegmentionMoveParameterItem>();
             foreach (var item in MoveParameterList)
             {

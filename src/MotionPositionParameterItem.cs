@@ -82,8 +82,11 @@ namespace ZalmeFen.ManagerService
 
         public IParameterItem Clone()
         {
-            // A shallow copy is enough because every field is a value type or a string.
-            return this.MemberwiseClone() as IParameterItem;
+            // A shallow copy is enough because every field is a value type or a string; the
+            // copy starts without this item's PropertyChanged handlers.
+            var ret = this.MemberwiseClone() as MotionPositionParameterItem;
+            ret.PropertyChanged = null;
+            return ret;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

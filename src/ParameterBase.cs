@@ -50,18 +50,18 @@ namespace ZalmeFen.ManagerService
             try
             {
                 var serializer = new XmlSerializer(this.GetType());
-                FileStream fileStream = new FileStream(path, FileMode.Open);
-                // If the file content does not deserialize to IParameter, parameter becomes null.
-                // Copy then receives null, and each subclass decides what happens.
-                parameter = serializer.Deserialize(fileStream) as IParameter;
-                fileStream.Close();
+                using (FileStream fileStream = new FileStream(path, FileMode.Open))
+                {
+                    // If the file content does not deserialize to IParameter, parameter becomes
+                    // null. Copy then receives null, and each subclass decides what happens.
+                    parameter = serializer.Deserialize(fileStream) as IParameter;
+                }
             }
             catch (Exception e)
             {
             }
 
-            // If deserialization throws, parameter is still this, so Copy runs on itself. Note
-            // that the stream is not closed on that path.
+            // If deserialization throws, parameter is still this, so Copy runs on itself.
             this.Copy(parameter);
         }
 
@@ -127,11 +127,12 @@ namespace ZalmeFen.ManagerService
             {
                 file.Directory.Create();
             }
-            // FileMode.Create truncates any existing file. If serialization throws, the stream is
-            // left open and the file may be partly written.
-            var fileStream = new FileStream(fileName, FileMode.Create);
-            serializer.Serialize(fileStream, this);
-            fileStream.Close();
+            // FileMode.Create truncates any existing file. If serialization throws, the file may
+            // be partly written.
+            using (var fileStream = new FileStream(fileName, FileMode.Create))
+            {
+                serializer.Serialize(fileStream, this);
+            }
         }
 
         public virtual void Copy(IParameter source)

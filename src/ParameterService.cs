@@ -93,8 +93,7 @@ namespace ZalmeFen.ManagerService
         public T GetRecipeParameter<T>()
             where T : IRecipeParameter
         {
-            // IMessage is checked for null only around this call. The Find call below still
-            // dereferences IMessage.
+            // With no IMessage set, the result is default(T).
             if (IMessage != null)
             {
                 IMessage.ChangeRecipeToCurrent();
@@ -102,7 +101,7 @@ namespace ZalmeFen.ManagerService
 
             // The match is on the exact runtime type, so a subtype of T is not found. If nothing
             // matches, the result is default(T).
-            return (T)IMessage.RecipeParameters.Find(w => w.GetType() == typeof(T));
+            return (T)IMessage?.RecipeParameters.Find(w => w.GetType() == typeof(T));
         }
 
         public void Write(IRecipeParameter parameter)

@@ -117,13 +117,14 @@ namespace ZalmeFen.ManagerService
             IRecipeParameter paramter = GetInstance();
 
             // A missing file gives a default instance rather than an error. A malformed file
-            // throws, and the stream is left open.
+            // throws.
             if (System.IO.File.Exists(fileName))
             {
                 XmlSerializer myDeserializer = new XmlSerializer(typeof(T));
-                var myFileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Open);
-                paramter = (IRecipeParameter)myDeserializer.Deserialize(myFileStream);
-                myFileStream.Close();
+                using (var myFileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Open))
+                {
+                    paramter = (IRecipeParameter)myDeserializer.Deserialize(myFileStream);
+                }
             }
 
             Parameter = paramter;
@@ -140,10 +141,11 @@ namespace ZalmeFen.ManagerService
             {
                 file.Directory.Create();
             }
-            System.IO.FileStream myFileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Create);
-            // Parameter is serialized using typeof(T). If it is null, an empty element is written.
-            mySerializer.Serialize(myFileStream, Parameter);
-            myFileStream.Close();
+            using (System.IO.FileStream myFileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Create))
+            {
+                // Parameter is serialized using typeof(T). If it is null, an empty element is written.
+                mySerializer.Serialize(myFileStream, Parameter);
+            }
         }
 
         public void Delete()
@@ -224,8 +226,11 @@ namespace ZalmeFen.ManagerService
 
         public IParameterItem Clone()
         {
-            // A shallow copy is enough because every field is a string or a bool.
-            return MemberwiseClone() as IParameterItem;
+            // A shallow copy is enough because every field is a string or a bool; the copy starts
+            // without this item's PropertyChanged handlers.
+            var ret = MemberwiseClone() as RecipeItem;
+            ret.PropertyChanged = null;
+            return ret;
         }
 
         protected virtual void RaisePropertyChanged(string propertyName)

@@ -51,9 +51,10 @@ namespace ZalmeFen.ManagerService
             try
             {
                 var serializer = new XmlSerializer(this.GetType());
-                FileStream fileStream = new FileStream(path, FileMode.Open);
-                parameter = serializer.Deserialize(fileStream) as IParameter;
-                fileStream.Close();
+                using (FileStream fileStream = new FileStream(path, FileMode.Open))
+                {
+                    parameter = serializer.Deserialize(fileStream) as IParameter;
+                }
             }
             catch (Exception e)
             {
@@ -103,9 +104,10 @@ namespace ZalmeFen.ManagerService
             {
                 file.Directory.Create();
             }
-            var fileStream = new FileStream(fileName, FileMode.Create);
-            serializer.Serialize(fileStream, this);
-            fileStream.Close();
+            using (var fileStream = new FileStream(fileName, FileMode.Create))
+            {
+                serializer.Serialize(fileStream, this);
+            }
         }
 
         public virtual void Copy(IParameter source)

@@ -187,10 +187,13 @@ namespace ZalmeFen.ManagerService.Tests
             ConfigDataHelper.SetCmd("State_Pause", true);
             alarmPage.Prompt("Reset");
             alarmPage.Prompt("PLCContinue");
-            IoC.GetInstance = null;
 
             Assert.Equal(new[] { "PauseState Normal", "PauseState Normal" }, relayed);
             Assert.Equal(1, paused);
+            service.Open();
+            alarmPage.Prompt("PLCContinue");
+            IoC.GetInstance = null;
+            Assert.Equal(2, paused);
         }
 
         [Fact]

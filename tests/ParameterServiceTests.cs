@@ -151,6 +151,7 @@ namespace ZalmeFen.ManagerService.Tests
             var page = new RecipePage { CurRecipePath = Path.Combine(GlobalPathHelper.G_RecipeConfigurePath, "R1") };
             Directory.CreateDirectory(page.CurRecipePath);
             var service = new ParameterService(null) { IMessage = page };
+            Assert.Null(new ParameterService(null).GetRecipeParameter<CutRecipe>());
 
             service.Write(new CutRecipe { Depth = 2 });
             Assert.Equal(new[] { typeof(CutRecipe).FullName }, page.Opened);
