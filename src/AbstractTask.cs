@@ -47,13 +47,12 @@ namespace ZalmeFen.ManagerService
             {
                 // Fresh source per run; Cancel before Run has no effect on the next run.
                 token = new CancellationTokenSource();
-                var flag = IsComplete;
                 IsComplete = false;
                 // ExecuteMethod must call CheckCancel; cancellation is cooperative and the token
                 // is not passed to the task.
                 await Task.Factory.StartNew(() =>
                 {
-                    if (flag && Check())
+                    if (Check())
                     {
                         ExecuteMethod();
                     }

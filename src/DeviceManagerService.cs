@@ -135,11 +135,12 @@ namespace ZalmeFen.ManagerService
             // Only failed devices stay pending, so a repeat Open retries just those.
             Devices2BOpen = list;
 
+            // Success means every configured device with a category name is open, including any
+            // left from earlier calls.
+            bool opened = _drivers.Count == ModelTypeNames.PO2BOpen.Count(item => !String.IsNullOrEmpty(item.CategoryName));
             if (context != null)
             {
-                // Success means every configured device with a category name is open, including
-                // any left from earlier calls.
-                if (_drivers.Count == ModelTypeNames.PO2BOpen.Count(item => !String.IsNullOrEmpty(item.CategoryName)))
+                if (opened)
                 {
                     context.ProgressRate = 1;
                     context.Description = "硬件加载完成";
@@ -178,7 +179,7 @@ namespace ZalmeFen.ManagerService
                 AlarmManager.AlarmPageCommand += AlarmPageCommandTriggered;
             }
 
-            return _drivers.Count == ModelTypeNames.PO2BOpen.Count(item => !String.IsNullOrEmpty(item.CategoryName));
+            return opened;
         }
 
         /// <summary>
