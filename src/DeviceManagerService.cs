@@ -312,8 +312,8 @@ namespace ZalmeFen.ManagerService
 
             // A sender that is not an IMwDevice throws here.
             var devInstance = sender as IMwDevice;
-            var statckArg = new DeviceStatusEventArgs(devInstance.DeviceName, e.DeviceState);
-            DeviceState?.Invoke(sender, statckArg);
+            var stateArgs = new DeviceStatusEventArgs(devInstance.DeviceName, e.DeviceState);
+            DeviceState?.Invoke(sender, stateArgs);
 
             var dev = devInstance.DeviceName;
             switch (e.DeviceState)

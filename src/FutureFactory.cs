@@ -12,7 +12,7 @@ namespace ZalmeFen.ManagerService
         /// <summary>
         /// One cached instance per concrete type, shared by every caller.
         /// </summary>
-        private List<IFuture> delegates = new List<IFuture>();
+        private List<IFuture> futures = new List<IFuture>();
         static Lazy<FutureFactory> instance = new Lazy<FutureFactory>(() => { return new FutureFactory(); });
 
         private FutureFactory() { }
@@ -41,42 +41,42 @@ namespace ZalmeFen.ManagerService
 
         public IFuture Create(Type type)
         {
-            var val = delegates.Find(w => w.GetType() == type);
+            var val = futures.Find(w => w.GetType() == type);
             if (val == null)
             {
                 // The type must have a public parameterless constructor and implement IFuture, or
                 // this throws.
                 val = (IFuture)Activator.CreateInstance(type);
-                delegates.Add(val);
+                futures.Add(val);
             }
             return val;
         }
 
         public IFuture Create<T>() where T : class, IFuture, new()
         {
-            var val = delegates.Find(w => w.GetType() == typeof(T));
+            var val = futures.Find(w => w.GetType() == typeof(T));
             if (val == null)
             {
                 val = new T();
-                delegates.Add(val);
+                futures.Add(val);
             }
             return val;
         }
 
         public IFuture<U> Create<T, U>() where T : class, IFuture, new() where U : class
         {
-            var val = delegates.Find(w => w.GetType() == typeof(T));
+            var val = futures.Find(w => w.GetType() == typeof(T));
             if (val == null)
             {
                 // A T that is not an IFuture<U> is discarded and not cached, so each call builds a
                 // new one.
-                var sw = new T() as IFuture<U>;
-                if (sw == null)
+                var future = new T() as IFuture<U>;
+                if (future == null)
                 {
                     return null;
                 }
-                delegates.Add(sw);
-                return sw as IFuture<U>;
+                futures.Add(future);
+                return future as IFuture<U>;
             }
             else
             {
@@ -97,7 +97,7 @@ namespace ZalmeFen.ManagerService
         /// </summary>
         public void Close()
         {
-            foreach (var item in delegates)
+            foreach (var item in futures)
             {
                 item.Cancel();
             }

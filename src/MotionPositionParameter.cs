@@ -25,13 +25,13 @@ namespace ZalmeFen.ManagerService
 
         public override void Copy(IParameter source)
         {
-            var mapSource = source as MotionPositionParameter;
+            var positionSource = source as MotionPositionParameter;
             // The items are cleared before the source is checked, so a null source, a source of
             // the wrong type, or an empty source leaves this set empty.
             Items.Clear();
-            if (mapSource != null && mapSource.Items != null && mapSource.Items.Count != 0)
+            if (positionSource != null && positionSource.Items != null && positionSource.Items.Count != 0)
             {
-                foreach (var item in mapSource.Items)
+                foreach (var item in positionSource.Items)
                 {
                     // Each item is cloned so that positions edited in the copy do not change the
                     // source set.

@@ -24,7 +24,7 @@ namespace ZalmeFen.ManagerService
             set { _parameters = value; }
         }
 
-        List<IParameter> sinFileParameters { get; set; }
+        List<IParameter> singleFileParameters { get; set; }
 
         private List<CutterParameter> _parameters = new List<CutterParameter>();
 
@@ -39,7 +39,7 @@ namespace ZalmeFen.ManagerService
 
         public ParameterService(List<IParameter> paramlist)
         {
-            sinFileParameters = paramlist;
+            singleFileParameters = paramlist;
             RecipeParameters = new List<IRecipeTabModel>();
         }
 
@@ -65,9 +65,9 @@ namespace ZalmeFen.ManagerService
         public bool Read()
         {
             // With no injected parameter list, nothing is read or written and false is returned.
-            if (sinFileParameters == null) return false;
+            if (singleFileParameters == null) return false;
 
-            foreach (var param in sinFileParameters)
+            foreach (var param in singleFileParameters)
             {
                 param.Read();
             }
@@ -77,9 +77,9 @@ namespace ZalmeFen.ManagerService
 
         public bool Write()
         {
-            if (sinFileParameters == null) return false;
+            if (singleFileParameters == null) return false;
 
-            foreach (var param in sinFileParameters)
+            foreach (var param in singleFileParameters)
             {
                 param.Write();
             }
@@ -134,7 +134,7 @@ namespace ZalmeFen.ManagerService
         public List<T> ReadRecipe<T>(RecipeItem item)
             where T : IRecipeParameter
         {
-            List<T> productNotes = new List<T>();
+            List<T> result = new List<T>();
             // The recipe path is G_RecipeConfigurePath, then ParentPath, then PPID. ParentPath
             // defaults to an empty string, which Path.Combine ignores.
             string dir = Path.Combine(GlobalPathHelper.G_RecipeConfigurePath, item.ParentPath, item.PPID);
@@ -150,14 +150,14 @@ namespace ZalmeFen.ManagerService
                     return null;
                 }
                 FileStream myFileStream = new FileStream(fileName, FileMode.Open);
-                IRecipeParameter paramter = null;
+                IRecipeParameter parameter = null;
                 try
                 {
                     var deserializer = new XmlSerializer(param.TabModel.ParameterType);
                     var obj = deserializer.Deserialize(myFileStream);
                     if (obj != null)
                     {
-                        paramter = (IRecipeParameter)obj;
+                        parameter = (IRecipeParameter)obj;
                     }
                 }
                 catch (Exception e)
@@ -168,14 +168,14 @@ namespace ZalmeFen.ManagerService
                 {
                     myFileStream.Close();
                 }
-                if (paramter == null)
+                if (parameter == null)
                 {
                     return null;
                 };
                 // The cast throws InvalidCastException if a tab's parameter type is not T.
-                productNotes.Add((T)paramter);
+                result.Add((T)parameter);
             }
-            return productNotes;
+            return result;
         }
 
         public IRecipeTabModel GetRecipeOpenParameter<T>()
@@ -188,7 +188,7 @@ namespace ZalmeFen.ManagerService
             where T : IParameter
 
         {
-            var para = sinFileParameters.Find(w => w.GetType().FullName == typeof(T).FullName);
+            var para = singleFileParameters.Find(w => w.GetType().FullName == typeof(T).FullName);
             if (para != null)
             {
                 // This returns a fresh copy, not the shared instance. Edits reach the shared set
@@ -206,7 +206,7 @@ namespace ZalmeFen.ManagerService
 
         internal void Handle(IParameter message)
         {
-            var para = sinFileParameters.Find(w => w.GetType().FullName == message.GetType().FullName);
+            var para = singleFileParameters.Find(w => w.GetType().FullName == message.GetType().FullName);
             if (para != null)
             {
                 // The shared instance takes the written values through its own Copy. Its file has

@@ -61,7 +61,7 @@ namespace ZalmeFen.ManagerService
         /// inside Dir.
         /// </summary>
         private string _fileName = typeof(T).Name + ".xml";
-        private IRecipeParameter _recipeItem;
+        private IRecipeParameter _parameter;
 
         public string FileName
         {
@@ -99,10 +99,10 @@ namespace ZalmeFen.ManagerService
 
         public IRecipeParameter Parameter
         {
-            get { return _recipeItem; }
+            get { return _parameter; }
             set
             {
-                _recipeItem = value;
+                _parameter = value;
                 // InjectProperties runs before the change notification, so subclasses can set up
                 // the new parameter before views see it.
                 InjectProperties();
@@ -114,7 +114,7 @@ namespace ZalmeFen.ManagerService
         {
             // Dir must be set before Read, Write or Delete. Path.Combine throws if it is null.
             string fileName = System.IO.Path.Combine(Dir, FileName);
-            IRecipeParameter paramter = GetInstance();
+            IRecipeParameter parameter = GetInstance();
 
             // A missing file gives a default instance rather than an error. A malformed file
             // throws.
@@ -123,11 +123,11 @@ namespace ZalmeFen.ManagerService
                 XmlSerializer myDeserializer = new XmlSerializer(typeof(T));
                 using (var myFileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Open))
                 {
-                    paramter = (IRecipeParameter)myDeserializer.Deserialize(myFileStream);
+                    parameter = (IRecipeParameter)myDeserializer.Deserialize(myFileStream);
                 }
             }
 
-            Parameter = paramter;
+            Parameter = parameter;
         }
 
         public void Write()
