@@ -48,8 +48,8 @@ namespace ZalmeFen.ManagerService
             {
                 throw new Exception("硬件配置文件错误");
             }
-            // Entries without a category name are never opened; the ContainsKey check is always
-            // empty-map here.
+            // Entries without a category name are never opened; the ContainsKey check never
+            // matches here, as the map is still empty.
             Devices2BOpen = ModelTypeNames.PO2BOpen.Where(item => !String.IsNullOrEmpty(item.CategoryName) && !_drivers.ContainsKey(item)).ToList();
         }
 
@@ -233,7 +233,7 @@ namespace ZalmeFen.ManagerService
             }
             _drivers.Clear();
 
-            if (IsReopenFromFile == true)
+            if (IsReopenFromFile)
             {
                 // Reloads the configuration list.
                 ModelTypeNames.ReOpen();
@@ -369,8 +369,7 @@ namespace ZalmeFen.ManagerService
             List<T> deviceList = new List<T>();
             foreach (IMwDevice p in devices)
             {
-                T res = (T)(object)p;
-                deviceList.Add(res);
+                deviceList.Add((T)(object)p);
             }
             // The list is never null, so an empty list is returned when nothing matches.
             if (deviceList != null)
@@ -392,8 +391,7 @@ namespace ZalmeFen.ManagerService
             List<string> deviceList = new List<string>();
             foreach (IMwDevice p in devices)
             {
-                T res = (T)(object)p;
-                deviceList.Add(ModelTypeNames.GetPath(res.GetType()));
+                deviceList.Add(ModelTypeNames.GetPath(p.GetType()));
             }
             return deviceList;
         }

@@ -76,14 +76,14 @@ namespace ZalmeFen.ManagerService
                     return null;
                 }
                 futures.Add(future);
-                return future as IFuture<U>;
+                return future;
             }
             else
             {
                 // A cached instance of the wrong context type yields null, not a new instance.
-                if (val is IFuture<U> s1)
+                if (val is IFuture<U> future)
                 {
-                    return val as IFuture<U>;
+                    return future;
                 }
                 else
                 {

@@ -76,7 +76,7 @@ namespace ZalmeFen.ManagerService
                     Directory.CreateDirectory(directory);
                 }
                 // A backslash is used as the separator, so the path has the Windows form.
-                fileTotalName = directory + "\\" + fileName; ;
+                fileTotalName = directory + "\\" + fileName;
             }
             else
                 fileTotalName = fileName;

@@ -171,7 +171,7 @@ namespace ZalmeFen.ManagerService
                 if (parameter == null)
                 {
                     return null;
-                };
+                }
                 // The cast throws InvalidCastException if a tab's parameter type is not T.
                 result.Add((T)parameter);
             }

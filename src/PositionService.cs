@@ -36,7 +36,7 @@ namespace ZalmeFen.ManagerService
               .Where(w => w.Id == axis.Axis.ID)
               .Select(w =>
               {
-                  var apitem = new AxisPosItem { Name = w.Name, Position = (double)w.Position };
+                  var apitem = new AxisPosItem { Name = w.Name, Position = w.Position };
                   // The lambda reads apitem.Position when it is triggered, so an edited position
                   // moves the axis to the new value.
                   apitem.TriggerPosition = () => axis.AbsoluteMove((double)apitem.Position);

@@ -73,7 +73,7 @@ namespace ZalmeFen.ManagerService
                 {
                     Directory.CreateDirectory(directory);
                 }
-                fileTotalName = directory + "\\" + fileName; ;
+                fileTotalName = directory + "\\" + fileName;
             }
             else
                 fileTotalName = fileName;
