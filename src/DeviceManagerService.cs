@@ -33,6 +33,8 @@ namespace ZalmeFen.ManagerService
         //硬件列表
         private Dictionary<PersistenceObject, IMwDevice> _drivers = new Dictionary<PersistenceObject, IMwDevice>();
         private List<PersistenceObject> Devices2BOpen;
+        // The configured devices that Open loads: those with a category name.
+        private static List<PersistenceObject> NamedDevices => ModelTypeNames.PO2BOpen.Where(item => !String.IsNullOrEmpty(item.CategoryName)).ToList();
 
         public event EventHandler<DeviceStatusEventArgs> DeviceState;
 
@@ -137,7 +139,7 @@ namespace ZalmeFen.ManagerService
 
             // Success means every configured device with a category name is open, including any
             // left from earlier calls.
-            bool opened = _drivers.Count == ModelTypeNames.PO2BOpen.Count(item => !String.IsNullOrEmpty(item.CategoryName));
+            bool opened = _drivers.Count == NamedDevices.Count;
             if (context != null)
             {
                 if (opened)
@@ -239,7 +241,7 @@ namespace ZalmeFen.ManagerService
                 ModelTypeNames.ReOpen();
             }
             // Every configured device is reopened, from the reloaded list when asked.
-            Devices2BOpen = ModelTypeNames.PO2BOpen.Where(item => !String.IsNullOrEmpty(item.CategoryName)).ToList();
+            Devices2BOpen = NamedDevices;
 
             return Open();
         }
